@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Assembly = System.Reflection.Assembly;
 using System.Diagnostics;
 using Support;
 using Tekla;
