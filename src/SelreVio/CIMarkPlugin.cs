@@ -130,7 +130,10 @@ namespace SelreVio
 			}
 			catch (Exception error)
 			{
-				FileLogger.GetInstance().LogError(error, PluginStrings.ApplicationDataFolderPathName);
+				var logger = FileLogger.GetInstance();
+				if (!logger.IsLoggerReady())
+					logger.Initialize(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
+				logger.LogError(error, PluginStrings.ApplicationDataFolderPathName);
 				return false;
 			}
         }

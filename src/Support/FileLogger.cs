@@ -61,15 +61,14 @@ namespace Support
             };
 
             loggingConfiguration.AddTarget("File", fileTarget);
-            // Only loggers named SelreVio at Debug level or above reach the file, and the logger
-            // below takes its name from the class.
+            // Only loggers named SelreVio at Debug level or above reach the file.
             var rule = new LoggingRule("SelreVio", LogLevel.Debug, fileTarget);
             loggingConfiguration.LoggingRules.Add(rule);
 
             // This replaces the whole NLog configuration for the process.
             LogManager.Configuration = loggingConfiguration;
 
-            _logger = LogManager.GetCurrentClassLogger();
+            _logger = LogManager.GetLogger("SelreVio");
         }
 
         internal void LogDebug(string message)
