@@ -47,32 +47,21 @@ namespace SelreVio.Tests
         }
 
         [Theory]
+        // Coinciding picks.
         [InlineData("{plugin:'CIP8114', picks:[{point:[5,5]}, {point:[5,5]}]}")]
         [InlineData("{plugin:'CIP8110', picks:[{point:[5,5]}, {point:[5,5]}]}")]
-        public void CoincidingPicksDrawNothing(string session)
-        {
-            Assert.True(Run(session));
-            Assert.Empty(DrawingObject.Recorded);
-        }
-
-        [Theory]
+        // A cancelled pick.
         [InlineData("{plugin:'CIP8114', picks:[{point:[0,0]}]}")]
         [InlineData("{plugin:'CIP8125', picks:[{point:[0,0]}]}")]
         [InlineData("{plugin:'CIP8126', picks:[{point:[0,0]}, {point:[10,0]}]}")]
         [InlineData("{plugin:'CIP8124', attributes:{WeldRoute:1, Pattern:'1'}, picks:[{point:[0,0]}, {point:[100,0]}]}")]
         [InlineData("{plugin:'CIP8110', picks:[{point:[0,0]}]}")]
         [InlineData("{plugin:'CIP6471', attributes:{MarkType:2, TextAbove:'A'}, picks:[{point:[0,0]}]}")]
-        public void ACancelledPickDrawsNothing(string session)
-        {
-            Assert.True(Run(session));
-            Assert.Empty(DrawingObject.Recorded);
-        }
-
-        [Theory]
+        // The default weld route, an unknown opening type and an unknown mark type.
         [InlineData("{plugin:'CIP8124', attributes:{Pattern:'1'}, picks:[{point:[0,0]}, {point:[100,0]}, {point:[0,0]}]}")]
         [InlineData("{plugin:'CIP8110', attributes:{OpeningType:2}, picks:[{point:[0,0]}, {point:[100,0]}]}")]
         [InlineData("{plugin:'CIP6471', attributes:{MarkType:4, TextAbove:'A'}, picks:[{point:[0,0]}, {point:[100,0]}]}")]
-        public void UnknownRoutesAndTypesDrawNothing(string session)
+        public void RunsWithNothingToDrawSucceedAndDrawNothing(string session)
         {
             Assert.True(Run(session));
             Assert.Empty(DrawingObject.Recorded);

@@ -79,7 +79,8 @@ namespace SelreVio.Tests
             var texts = Drawn<Text>();
             Assert.Equal(new[] { "TOP", "BOTTOM" }, texts.Select(t => t.TextString));
             Assert.All(texts, t => Assert.False(t.Attributes.TransparentBackground));
-            Assert.Equal("arrowhead THorizontalArrow 3 x 1 at End", Drawn<Line>()[0].ToString().Split(new[] { ", " }, StringSplitOptions.None).Last());
+            var arrowhead = Drawn<Line>()[0].Attributes.Arrowhead;
+            Assert.Equal((ArrowheadTypes.THorizontalArrow, 3.0, 1.0), (arrowhead.Head, arrowhead.Width, arrowhead.Height));
             Assert.Equal(Width("BOTTOM"), AssertLabelsCentredOnUnderline(-50, texts[0].InsertionPoint, texts[1].InsertionPoint));
             Assert.True(Drawn<Line>()[1].EndPoint.X < -50);
         }
