@@ -189,6 +189,7 @@ namespace SelreVio
 					// units, and are treated as paper units that get multiplied by the view scale
 					// below.
 					var maxHeight = MeasureStringForHeight(drawingMarkText1, font);
+					font.Dispose();
 					GetMarkModelObject(view, modelPart, out Tekla.Structures.Drawing.ModelObject modelObject);
 					var mark = new Mark(modelObject)
 					{
@@ -314,6 +315,7 @@ namespace SelreVio
 				// non-empty ones are inserted.
 				var maxWidth = Math.Max(MeasureString(ap.TextAbove, font), MeasureString(ap.TextBelow, font));
 				var maxHeight = MeasureStringForHeight(ap.TextAbove, font);
+				font.Dispose();
 				if (!string.IsNullOrEmpty(ap.TextAbove))
 				{
 					var text = new Text(view, endPoint, ap.TextAbove)
@@ -402,6 +404,7 @@ namespace SelreVio
 					GetTextAttributes(out FontAttributes fontAttributes, out System.Drawing.Font font);
 					var maxWidth = MeasureString(attributeValue, font);
 					var maxHeight = MeasureStringForHeight(attributeValue, font);
+					font.Dispose();
 					GetMarkModelObject(view, modelPart, out Tekla.Structures.Drawing.ModelObject modelObject);
 					var mark = new Mark(modelObject)
 					{
@@ -478,12 +481,12 @@ namespace SelreVio
 		}
 
 		/// <summary>
-		/// The end style applies to the end of the leader, which is the first picked point; types
+		/// The end style applies to the start of the leader, which is the first picked point; types
 		/// other than 1 and 2 draw no head.
 		/// </summary>
 		private void SetLineEndStyle(Tekla.Structures.Drawing.Line line)
 		{
-			line.Attributes.Arrowhead.ArrowPosition = ArrowheadPositions.End;
+			line.Attributes.Arrowhead.ArrowPosition = ArrowheadPositions.Start;
 			switch (ap.MarkLineEndType)
 			{
 				case 1:

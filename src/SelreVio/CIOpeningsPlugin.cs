@@ -197,7 +197,7 @@ namespace SelreVio
                 dr_view.Modify();
             }
             catch (Exception)
-            { }
+            { throw; }
         }
         /// <summary>
         /// Draws a half-disc of radius equal to the pick distance, centred on the first point and
@@ -255,7 +255,7 @@ namespace SelreVio
                 dr_view.Modify();
             }
             catch (Exception)
-            { }
+            { throw; }
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Tekla.Structures.Drawing
 
     public enum FrameTypes { None, Rectangular }
 
-    public enum ArrowheadPositions { End }
+    public enum ArrowheadPositions { End, Start }
 
     public enum ArrowheadTypes { NoHead, ClosedDot, THorizontalArrow }
 

@@ -52,7 +52,7 @@ namespace SelreVio.Tests
             Assert.Equal(new[] { $"text \"{PluginStrings.PositionPropertyNumber}\"", "attribute " + PluginStrings.PositionPropertyNumberQuery }, Content(marks[0]));
             Assert.Equal(new[] { "property Material" }, Content(marks[1]));
             var leader = Drawn<Line>()[0];
-            Assert.Equal("Line (0, 0) -> (50, 20), SolidLine colour 0, arrowhead ClosedDot 3 x 1.2 at End", leader.ToString());
+            Assert.Equal("Line (0, 0) -> (50, 20), SolidLine colour 0, arrowhead ClosedDot 3 x 1.2 at Start", leader.ToString());
             var width = AssertLabelsCentredOnUnderline(50, marks[0].InsertionPoint, marks[1].InsertionPoint);
             Assert.Equal(Math.Max(Width(string.Format(PluginStrings.PositionFormatted, 12)), Width("S355")), width);
         }
