@@ -53,7 +53,7 @@ namespace SelreVio
                 // background.
                 var polygon = new Polygon(view, new PointList { originPoint, originPoint + v1, originPoint + v2 })
                 {
-                    Attributes = {Line = { Type = LineTypes.SolidLine, Color = (DrawingColors)pluginData.WeldColor }, Hatch = { Name = PluginStrings.n(), BackgroundColor = (DrawingHatchColors)pluginData.WeldColor, Color = (DrawingHatchColors)pluginData.WeldColor, DrawBackgroundColor = true }
+                    Attributes = {Line = { Type = LineTypes.SolidLine, Color = (DrawingColors)pluginData.WeldColor }, Hatch = { Name = PluginStrings.Solid, BackgroundColor = (DrawingHatchColors)pluginData.WeldColor, Color = (DrawingHatchColors)pluginData.WeldColor, DrawBackgroundColor = true }
                     }
                 };
                 polygon.Insert();

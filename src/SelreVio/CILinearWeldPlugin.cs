@@ -147,7 +147,7 @@ namespace SelreVio
                 // The pattern cycles by mark position. A slot whose token does not match still
                 // takes up a step, so gaps keep the even spacing.
                 int flag = counter % splittedPattern.Length;
-                if (splittedPattern[flag] == PluginStrings.O())
+                if (splittedPattern[flag] == PluginStrings.WeldSymbolToken)
                     CreateWeldSymbol(view, pointStart + existVector, perpendVector);
                 existVector.Normalize(existVector.GetLength() + symbolSpace);
                 ++counter;
@@ -338,7 +338,7 @@ namespace SelreVio
         private void CheckAndAddDefaultValue()
         {
             if (IsDefaultValue(_dataLinearWeld.FontName))
-                _dataLinearWeld.FontName = PluginStrings.o();
+                _dataLinearWeld.FontName = PluginStrings.DefaultFontName;
             if (IsDefaultValue(_dataLinearWeld.FontSize))
                 _dataLinearWeld.FontSize = 3.5;
             if (IsDefaultValue(_dataLinearWeld.TextContent))

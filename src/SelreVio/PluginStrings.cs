@@ -28,14 +28,8 @@ namespace SelreVio
         internal const string Solid = "SOLID";
         internal const string M_buffer_out = "CI_BUFFER_OUT";
 
-        // The hatch of the filled weld triangle.
-        internal static string n() => Solid;
-
         // The Pattern token that places a weld symbol.
-        internal static string O() => "1";
-
-        // The default font of the weld label.
-        internal static string o() => DefaultFontName;
+        internal const string WeldSymbolToken = "1";
 
         internal const string ApplicationDataFolderPathName = "SelreVio mark failed";
 

@@ -76,7 +76,7 @@ namespace SelreVio.Tests
             AssertPoint(0, 0, polygon.Points[0]);
             AssertPoint(40, 0, polygon.Points[1]);
             AssertPoint(0, 40, polygon.Points[2]);
-            Assert.Equal(PluginStrings.n(), polygon.Attributes.Hatch.Name);
+            Assert.Equal(PluginStrings.Solid, polygon.Attributes.Hatch.Name);
             Assert.True(polygon.Attributes.Hatch.DrawBackgroundColor);
             Assert.Equal(new[] { 3, 3, 3 }, new[] { (int)polygon.Attributes.Line.Color, (int)polygon.Attributes.Hatch.Color, (int)polygon.Attributes.Hatch.BackgroundColor });
         }
@@ -123,7 +123,7 @@ namespace SelreVio.Tests
             var text = Assert.Single(Drawn<Text>());
             Assert.Equal("6 FW", text.TextString);
             AssertPoint(50, 47.5, text.InsertionPoint);
-            Assert.Equal(PluginStrings.o(), text.Attributes.Font.Name);
+            Assert.Equal(PluginStrings.DefaultFontName, text.Attributes.Font.Name);
             Assert.Equal(FrameTypes.Rectangular, text.Attributes.Frame.Type);
             Assert.False(text.Attributes.TransparentBackground);
         }
