@@ -64,15 +64,15 @@ namespace SelreVio
 
                     // Only the first pick's view is used later, so both points are taken as lying
                     // in that view.
-                    picker.PickPoint(string.Empty, out var _picked_point, out var inputViewBase2);
-                    var input2 = InputDefinitionFactory.CreateInputDefinition(inputViewBase2, _picked_point);
+                    picker.PickPoint(string.Empty, out var picked_point2, out var inputViewBase2);
+                    var input2 = InputDefinitionFactory.CreateInputDefinition(inputViewBase2, picked_point2);
                     inputList.Add(input2);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             { }
 
-            return inputList; ;
+            return inputList;
         }
         public override bool Run(List<InputDefinition> input)
         {
@@ -86,21 +86,21 @@ namespace SelreVio
                 // away from zero.
                 if (IsDefaultValue(_data.OpeningAreaSize)) _data.OpeningAreaSize = 5;
 
-                if (GetDrawingParameters(input, out View view, out Point point, out Point point2))
+                if (GetDrawingParameters(input, out View view, out Point startPoint, out Point endPoint))
                 {
                     // Two picks at the same spot would give a zero-size shape, so nothing is
                     // drawn, yet the run still reports success.
-                    if (Distance.PointToPoint(point, point2) <= 0)
+                    if (Distance.PointToPoint(startPoint, endPoint) <= 0)
                         return true;
 
                     // Any type other than 0 or 1 draws nothing and still returns true.
                     switch (_data.OpeningType)
                     {
                         case 0:
-                            CreatePolygon(view, point, point2);
+                            CreatePolygon(view, startPoint, endPoint);
                             break;
                         case 1:
-                            CreatePoint(view, point, point2);
+                            CreatePoint(view, startPoint, endPoint);
                             break;
                     }
                 }
@@ -108,7 +108,7 @@ namespace SelreVio
                 return true;
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }
@@ -121,25 +121,23 @@ namespace SelreVio
         {
             try
             {
-                // The names are crossed: min_y and max_y hold X values and min_x and max_x hold Y
-                // values, so read them by what they hold.
-                double min_y = Math.Min(startPoint.X, endPoint.X);
-                double max_y = Math.Max(startPoint.X, endPoint.X);
-                double min_x = Math.Min(startPoint.Y, endPoint.Y);
-                double max_x = Math.Max(startPoint.Y, endPoint.Y);
+                double min_x = Math.Min(startPoint.X, endPoint.X);
+                double max_x = Math.Max(startPoint.X, endPoint.X);
+                double min_y = Math.Min(startPoint.Y, endPoint.Y);
+                double max_y = Math.Max(startPoint.Y, endPoint.Y);
 
                 // The shorter side of the box sets the wedge's inner corner offset, so the point
                 // stays inside the box whatever the aspect ratio.
-                double regAreaSize = Math.Min(max_y - min_y, max_x - min_x);
+                double shorterSide = Math.Min(max_x - min_x, max_y - min_y);
 
                 // For a 100 by 60 box with size 5 the offset is 60/5 = 12, so the fourth point
                 // sits 12 in from the bottom-left corner along X and 12 down from the top edge.
                 PointList pointList = new PointList
                 {
-                    new Point() { X = min_y, Y = min_x },
-                    new Point() { X = min_y, Y = max_x },
-                    new Point() { X = max_y, Y = max_x },
-                    new Point() { X = min_y + regAreaSize / _data.OpeningAreaSize, Y = max_x - regAreaSize / _data.OpeningAreaSize }
+                    new Point() { X = min_x, Y = min_y },
+                    new Point() { X = min_x, Y = max_y },
+                    new Point() { X = max_x, Y = max_y },
+                    new Point() { X = min_x + shorterSide / _data.OpeningAreaSize, Y = max_y - shorterSide / _data.OpeningAreaSize }
                 };
 
                 var polygon = new Polygon(dr_view, pointList)
@@ -164,9 +162,9 @@ namespace SelreVio
                 // not cover.
                 polygon.Insert();
 
-                var line1 = new Line(dr_view,
-                    new Point() { X = min_y, Y = min_x },
-                    new Point() { X = max_y, Y = min_x })
+                var bottomEdge = new Line(dr_view,
+                    new Point() { X = min_x, Y = min_y },
+                    new Point() { X = max_x, Y = min_y })
                 {
                     Attributes =
                     {
@@ -177,10 +175,10 @@ namespace SelreVio
                     }
                 };
 
-                line1.Insert();
-                var line2 = new Line(dr_view,
-                    new Point() { X = max_y, Y = max_x },
-                    new Point() { X = max_y, Y = min_x })
+                bottomEdge.Insert();
+                var rightEdge = new Line(dr_view,
+                    new Point() { X = max_x, Y = max_y },
+                    new Point() { X = max_x, Y = min_y })
                 {
                     Attributes =
                     {
@@ -191,7 +189,7 @@ namespace SelreVio
                     }
                 };
 
-                line2.Insert();
+                rightEdge.Insert();
                 // The view is modified after all inserts so that the new objects show up in the
                 // drawing.
                 dr_view.Modify();
@@ -278,7 +276,7 @@ namespace SelreVio
 
                     return true;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return false;
                 }
