@@ -51,7 +51,7 @@ namespace SelreVio
                     inputs.Add(pointThirdDefinition);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
 
@@ -83,7 +83,7 @@ namespace SelreVio
 
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Any failure while drawing is reported as false, without rethrowing. Marks
                 // already inserted stay in the drawing.
@@ -123,33 +123,33 @@ namespace SelreVio
             // Step between symbols
             double symbolSpace = _dataLinearWeld.SymbolSpace * view.Attributes.Scale;
 
-            int roundValue = (int)Math.Floor(lineLength / symbolSpace);
+            int symbolCount = (int)Math.Floor(lineLength / symbolSpace);
 
             // Calculate location
-            double remainder = Math.Round(lineLength - (roundValue * symbolSpace), 1, MidpointRounding.AwayFromZero) / 2;
+            double remainder = Math.Round(lineLength - (symbolCount * symbolSpace), 1, MidpointRounding.AwayFromZero) / 2;
             // An exact fit leaves no leftover, so the start moves to half a step. A 100-long line
             // with step 20 then gets marks at 10, 30, 50, 70 and 90.
             if (remainder == 0)
                 remainder = symbolSpace / 2;
 
-            // Existing vector for symbol location
-            Vector existVector = new Vector(lineSegment.GetDirectionVector());
-            existVector.Normalize(remainder);
+            // Offset of the next symbol from the start point
+            Vector offsetVector = new Vector(lineSegment.GetDirectionVector());
+            offsetVector.Normalize(remainder);
 
             // Split changing weld symbols by space
-            String[] splittedPattern = _dataLinearWeld.Pattern.Split(' ');
+            String[] patternTokens = _dataLinearWeld.Pattern.Split(' ');
 
             int counter = 0;
             // Any offset below the line length still gets a slot. The last mark can therefore land
             // closer than half a step to the end point.
-            while (existVector.GetLength() < lineLength)
+            while (offsetVector.GetLength() < lineLength)
             {
                 // The pattern cycles by mark position. A slot whose token does not match still
                 // takes up a step, so gaps keep the even spacing.
-                int flag = counter % splittedPattern.Length;
-                if (splittedPattern[flag] == PluginStrings.WeldSymbolToken)
-                    CreateWeldSymbol(view, pointStart + existVector, perpendVector);
-                existVector.Normalize(existVector.GetLength() + symbolSpace);
+                int patternIndex = counter % patternTokens.Length;
+                if (patternTokens[patternIndex] == PluginStrings.WeldSymbolToken)
+                    CreateWeldSymbol(view, pointStart + offsetVector, perpendVector);
+                offsetVector.Normalize(offsetVector.GetLength() + symbolSpace);
                 ++counter;
             }
 
@@ -176,7 +176,7 @@ namespace SelreVio
             angle -= 90;
 
             // Weld symbol height in current update
-            double textSize = _dataLinearWeld.WeldSymbolSize * 10;
+            double symbolHeight = _dataLinearWeld.WeldSymbolSize * 10;
             
             Symbol symbol = new Symbol(view, startPoint, 
                 new SymbolInfo(_dataLinearWeld.SymbolsFile, 
@@ -184,7 +184,7 @@ namespace SelreVio
                 new Symbol.SymbolAttributes()
                 {
                     Angle = angle,
-                    Height = textSize,
+                    Height = symbolHeight,
                     Color = (DrawingColors)_dataLinearWeld.SymbolColor,
                 });
             symbol.Insert();
@@ -208,7 +208,7 @@ namespace SelreVio
             // Points are offset from point3, not from the segment start.
             groupPoints = new List<Point>()
             {
-                (Point)point3 + (Point)vectorToPoint
+                point3 + vectorToPoint
             };
 
             // A point is added only while the next offset stays strictly inside dist, so nothing
@@ -216,7 +216,7 @@ namespace SelreVio
             while (vectorToPoint.GetLength() + symbolSpace < dist)
             {
                 vectorToPoint.Normalize(vectorToPoint.GetLength() + symbolSpace);
-                groupPoints.Add((Point)point3 + (Point)vectorToPoint);
+                groupPoints.Add(point3 + vectorToPoint);
             }
         }
 
@@ -236,13 +236,13 @@ namespace SelreVio
             vectorToPoint.Normalize(remainder);
             groupPoints = new List<Point>()
             {
-                (Point)point3 + (Point)vectorToPoint
+                point3 + vectorToPoint
             };
 
             while (vectorToPoint.GetLength() + symbolSpace < dist)
             {
                 vectorToPoint.Normalize(vectorToPoint.GetLength() + symbolSpace);
-                groupPoints.Add((Point)point3 + (Point)vectorToPoint);
+                groupPoints.Add(point3 + vectorToPoint);
             }
         }
 
@@ -274,15 +274,15 @@ namespace SelreVio
                     angle = 360.0 - angle;
 
                 // 找出 竿線(Line)與 焊接記號(WeldSymbol) 的切面向量... (彎彎的那條線)
-                Vector viewOrigibZAxis = new Vector() { Z = 1 };
-                var orthogonalVector = viewOrigibZAxis.Cross(vector);
+                Vector zAxis = new Vector() { Z = 1 };
+                var orthogonalVector = zAxis.Cross(vector);
                 // 根據文字疊往最合適位置 Normalize
                 orthogonalVector.Normalize((_dataLinearWeld.WeldSymbolSize + (_dataLinearWeld.FontSize / 2) + 1) * view.Attributes.Scale);
 
                 // 找出焊接記號在根據 Line 上的投影
                 var weldingPoint = Projection.PointToLine(point3, new Line(lineSegment));
 
-                Text weldingText = new Text(view, weldingPoint + (Point)orthogonalVector, _dataLinearWeld.TextContent);
+                Text weldingText = new Text(view, weldingPoint + orthogonalVector, _dataLinearWeld.TextContent);
                 weldingText.Attributes.Font = new FontAttributes()
                 {
                     Name = _dataLinearWeld.FontName,
@@ -304,7 +304,7 @@ namespace SelreVio
                 weldingText.Insert();
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
         }
@@ -329,7 +329,7 @@ namespace SelreVio
                 pointDirection = InputDefinitionFactory.GetPoint(input[2]);
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
