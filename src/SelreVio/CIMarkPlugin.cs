@@ -60,13 +60,13 @@ namespace SelreVio
         }
 
 		#region Variables
-		private readonly SelreVioData ap;
+		private readonly SelreVioData pluginData;
         #endregion
 
         #region Constructors
         public CIMarkPlugin(SelreVioData data)
         {
-            ap = data;
+            pluginData = data;
         }
         #endregion
 
@@ -109,7 +109,7 @@ namespace SelreVio
 			try
 			{
 				PreProcessProperties();
-				switch (ap.MarkType)
+				switch (pluginData.MarkType)
 				{
 					case 0:
 						DrawPartMark(input, false);
@@ -150,10 +150,10 @@ namespace SelreVio
 					// back to the material text and the mark stays on the part.
 					if (isBoltMark)
 					{
-						var boltEnumertor = modelPart.GetBolts();
-						while (boltEnumertor.MoveNext())
+						var boltEnumerator = modelPart.GetBolts();
+						while (boltEnumerator.MoveNext())
 						{
-							if (boltEnumertor.Current is Tekla.Structures.Model.BoltArray boltA)
+							if (boltEnumerator.Current is Tekla.Structures.Model.BoltArray boltA)
 							{
 								boltArray = boltA;
 								break;
@@ -178,17 +178,17 @@ namespace SelreVio
 						modelPart.GetReportProperty(PluginStrings.CommonNamePropertyQuery, ref value);
 						text = PluginStrings.PositionPropertySimple + value;
 					}
-					var drawingMarkText1 = isBoltMark ? $"{text}" + PluginStrings.QuantityFormatted + $"{modelPart.Material.MaterialString}" + PluginStrings.HolesSuffix : $"{text}";
-					var drawingMarkText2 = isBoltMark && boltArray != null ? string.Format(PluginStrings.BoltPropertyFormatted, boltArray.BoltSize + boltArray.Tolerance) : modelPart.Material.MaterialString;
+					var topRowText = isBoltMark ? text + PluginStrings.QuantityFormatted + modelPart.Material.MaterialString + PluginStrings.HolesSuffix : text;
+					var bottomRowText = isBoltMark && boltArray != null ? string.Format(PluginStrings.BoltPropertyFormatted, boltArray.BoltSize + boltArray.Tolerance) : modelPart.Material.MaterialString;
 					GetTextAttributes(out FontAttributes fontAttributes, out System.Drawing.Font font);
 					// Width is the wider of the two rows so the underline and both labels share
 					// one length; height comes from the top row only and is reused for the bottom
 					// row.
-					var maxWidth = Math.Max(MeasureString(drawingMarkText1, font), MeasureString(drawingMarkText2, font));
+					var maxWidth = Math.Max(MeasureString(topRowText, font), MeasureString(bottomRowText, font));
 					// Measurements are GDI+ sizes of the System.Drawing font truncated to whole
 					// units, and are treated as paper units that get multiplied by the view scale
 					// below.
-					var maxHeight = MeasureStringForHeight(drawingMarkText1, font);
+					var maxHeight = MeasureStringForHeight(topRowText, font);
 					font.Dispose();
 					GetMarkModelObject(view, modelPart, out Tekla.Structures.Drawing.ModelObject modelObject);
 					var mark = new Mark(modelObject)
@@ -228,7 +228,7 @@ namespace SelreVio
 						// A symbol is added only for the listed position values; any other value
 						// leaves just the common name element.
 						if (drawingSymbol.HasValue)
-							mark.Attributes.Content.Add(new SymbolElement(new SymbolInfo(PluginStrings.NportalSymbolFont, drawingSymbol.Value), (DrawingColors)ap.TextColor, ap.FontSize));
+							mark.Attributes.Content.Add(new SymbolElement(new SymbolInfo(PluginStrings.NportalSymbolFont, drawingSymbol.Value), (DrawingColors)pluginData.TextColor, pluginData.FontSize));
 						mark.Attributes.Content.Add(new UserDefinedElement(PluginStrings.CommonNamePropertyQuery) { Font = fontAttributes });
 					}
 					if (isBoltMark)
@@ -253,53 +253,52 @@ namespace SelreVio
                     // the two rows straddle the underline.
                     mark.InsertionPoint.Y -= 0.2 * view.Attributes.Scale;
 					mark.InsertionPoint.Y += maxHeight / 2 * view.Attributes.Scale;
-					mark.InsertionPoint.Y += ap.TextLineSpacing / 2 * view.Attributes.Scale;
+					mark.InsertionPoint.Y += pluginData.TextLineSpacing / 2 * view.Attributes.Scale;
 					mark.Insert();
 					var line = new Tekla.Structures.Drawing.Line(view, startPoint, endPoint);
 					line.Attributes.Line.Type = LineTypes.SolidLine;
-					line.Attributes.Line.Color = (DrawingColors)ap.LineColor;
+					line.Attributes.Line.Color = (DrawingColors)pluginData.LineColor;
 					SetLineEndStyle(line);
 					line.Insert();
-					var geometryPoint = new Tekla.Structures.Geometry3d.Vector
+					var vector = new Tekla.Structures.Geometry3d.Vector
 					{
 						X = maxWidth * view.Attributes.Scale
 					};
-					var vector = geometryPoint;
 					// The underline runs from the leader end for the measured text width, to the
 					// right when the end point is right of the start point and to the left
 					// otherwise, so it always extends away from the leader.
-					var line2 = new Tekla.Structures.Drawing.Line(view, endPoint, endPoint + (endPoint.X > startPoint.X ? vector : vector * -1));
-					line2.Attributes.Line.Type = LineTypes.SolidLine;
-					line2.Attributes.Line.Color = (DrawingColors)ap.LineColor;
-					line2.Insert();
+					var underline = new Tekla.Structures.Drawing.Line(view, endPoint, endPoint + (endPoint.X > startPoint.X ? vector : vector * -1));
+					underline.Attributes.Line.Type = LineTypes.SolidLine;
+					underline.Attributes.Line.Color = (DrawingColors)pluginData.LineColor;
+					underline.Insert();
 					// The second mark attaches to the bolt array only when one was found;
 					// otherwise it reuses the part's drawing object.
-					var markModelObject1 = modelObject;
+					var bottomMarkModelObject = modelObject;
 					if (isBoltMark && boltArray != null)
-                        GetMarkModelObject(view, boltArray, out markModelObject1);
-					var mark1 = new Mark(markModelObject1)
+                        GetMarkModelObject(view, boltArray, out bottomMarkModelObject);
+					var bottomMark = new Mark(bottomMarkModelObject)
 					{
 						Attributes = { Frame = { Type = FrameTypes.None } }
 					};
-					mark1.Attributes.Content.Clear();
+					bottomMark.Attributes.Content.Clear();
 					if (isBoltMark)
 					{
-						mark1.Attributes.Content.Add(new TextElement(PluginStrings.BoltStarter) { Font = fontAttributes });
-						mark1.Attributes.Content.Add(new SymbolElement(new SymbolInfo(PluginStrings.NportalSymbolFont, 0), (DrawingColors)ap.TextColor, ap.FontSize));
-						mark1.Attributes.Content.Add(new PropertyElement(PropertyElementType.BoltMarkPropertyElementTypes.HoleDiameter()) { Font = fontAttributes });
+						bottomMark.Attributes.Content.Add(new TextElement(PluginStrings.BoltStarter) { Font = fontAttributes });
+						bottomMark.Attributes.Content.Add(new SymbolElement(new SymbolInfo(PluginStrings.NportalSymbolFont, 0), (DrawingColors)pluginData.TextColor, pluginData.FontSize));
+						bottomMark.Attributes.Content.Add(new PropertyElement(PropertyElementType.BoltMarkPropertyElementTypes.HoleDiameter()) { Font = fontAttributes });
 					}
 					else
-						mark1.Attributes.Content.Add(new PropertyElement(PropertyElementType.PartMarkPropertyElementTypes.Material()) { Font = fontAttributes });
-					mark1.Placing = new PointPlacing();
-					mark1.InsertionPoint = new Point(endPoint);
+						bottomMark.Attributes.Content.Add(new PropertyElement(PropertyElementType.PartMarkPropertyElementTypes.Material()) { Font = fontAttributes });
+					bottomMark.Placing = new PointPlacing();
+					bottomMark.InsertionPoint = new Point(endPoint);
 					if (endPoint.X > startPoint.X)
-                        mark1.InsertionPoint.X += (maxWidth * view.Attributes.Scale) / 2;
+                        bottomMark.InsertionPoint.X += (maxWidth * view.Attributes.Scale) / 2;
                     else
-                        mark1.InsertionPoint.X -= (maxWidth * view.Attributes.Scale) / 2;
-                    mark1.InsertionPoint.Y += 0.5 * view.Attributes.Scale;
-					mark1.InsertionPoint.Y -= maxHeight / 2 * view.Attributes.Scale;
-					mark1.InsertionPoint.Y -= ap.TextLineSpacing / 2 * view.Attributes.Scale;
-					mark1.Insert();
+                        bottomMark.InsertionPoint.X -= (maxWidth * view.Attributes.Scale) / 2;
+                    bottomMark.InsertionPoint.Y += 0.5 * view.Attributes.Scale;
+					bottomMark.InsertionPoint.Y -= maxHeight / 2 * view.Attributes.Scale;
+					bottomMark.InsertionPoint.Y -= pluginData.TextLineSpacing / 2 * view.Attributes.Scale;
+					bottomMark.Insert();
 				}
 			}
 		}
@@ -308,17 +307,17 @@ namespace SelreVio
 		{
 			// Nothing is drawn, not even the leader, unless at least one of the two texts is
 			// non-empty.
-			if ((!string.IsNullOrEmpty(ap.TextAbove) || !string.IsNullOrEmpty(ap.TextBelow)) && GetParameters(input, out View view, out Point startPoint, out Point endPoint))
+			if ((!string.IsNullOrEmpty(pluginData.TextAbove) || !string.IsNullOrEmpty(pluginData.TextBelow)) && GetParameters(input, out View view, out Point startPoint, out Point endPoint))
 			{
 				GetTextAttributes(out FontAttributes fontAttributes, out System.Drawing.Font font);
 				// MeasureString on a null text would fail, so width uses both texts while only the
 				// non-empty ones are inserted.
-				var maxWidth = Math.Max(MeasureString(ap.TextAbove, font), MeasureString(ap.TextBelow, font));
-				var maxHeight = MeasureStringForHeight(ap.TextAbove, font);
+				var maxWidth = Math.Max(MeasureString(pluginData.TextAbove, font), MeasureString(pluginData.TextBelow, font));
+				var maxHeight = MeasureStringForHeight(pluginData.TextAbove, font);
 				font.Dispose();
-				if (!string.IsNullOrEmpty(ap.TextAbove))
+				if (!string.IsNullOrEmpty(pluginData.TextAbove))
 				{
-					var text = new Text(view, endPoint, ap.TextAbove)
+					var text = new Text(view, endPoint, pluginData.TextAbove)
 					{
 						Attributes = { Font = fontAttributes, TransparentBackground = false }
 					};
@@ -330,26 +329,25 @@ namespace SelreVio
                         text.InsertionPoint.X -= (maxWidth * view.Attributes.Scale) / 2;
 					text.InsertionPoint.Y -= 0.2 * view.Attributes.Scale;
 					text.InsertionPoint.Y += maxHeight / 2 * view.Attributes.Scale;
-					text.InsertionPoint.Y += ap.TextLineSpacing / 2 * view.Attributes.Scale;
+					text.InsertionPoint.Y += pluginData.TextLineSpacing / 2 * view.Attributes.Scale;
 					text.Insert();
 				}
 				var line = new Tekla.Structures.Drawing.Line(view, startPoint, endPoint);
 				line.Attributes.Line.Type = LineTypes.SolidLine;
-				line.Attributes.Line.Color = (DrawingColors)ap.LineColor;
+				line.Attributes.Line.Color = (DrawingColors)pluginData.LineColor;
 				SetLineEndStyle(line);
 				line.Insert();
-				var geometryPoint = new Tekla.Structures.Geometry3d.Vector
+				var vector = new Tekla.Structures.Geometry3d.Vector
 				{
 					X = maxWidth * view.Attributes.Scale
 				};
-				var vector = geometryPoint;
-				var line2 = new Tekla.Structures.Drawing.Line(view, endPoint, endPoint + (endPoint.X > startPoint.X ? vector : vector * -1));
-				line2.Attributes.Line.Type = LineTypes.SolidLine;
-				line2.Attributes.Line.Color = (DrawingColors)ap.LineColor;
-				line2.Insert();
-				if (!string.IsNullOrEmpty(ap.TextBelow))
+				var underline = new Tekla.Structures.Drawing.Line(view, endPoint, endPoint + (endPoint.X > startPoint.X ? vector : vector * -1));
+				underline.Attributes.Line.Type = LineTypes.SolidLine;
+				underline.Attributes.Line.Color = (DrawingColors)pluginData.LineColor;
+				underline.Insert();
+				if (!string.IsNullOrEmpty(pluginData.TextBelow))
 				{
-					var text = new Text(view, endPoint, ap.TextBelow) 
+					var text = new Text(view, endPoint, pluginData.TextBelow) 
 					{ 
 						Attributes = { Font = fontAttributes, TransparentBackground = false }
 					};
@@ -361,7 +359,7 @@ namespace SelreVio
                         text.InsertionPoint.X -= (maxWidth * view.Attributes.Scale) / 2;
 					text.InsertionPoint.Y += 0.5 * view.Attributes.Scale;
 					text.InsertionPoint.Y -= maxHeight / 2 * view.Attributes.Scale;
-					text.InsertionPoint.Y -= ap.TextLineSpacing / 2 * view.Attributes.Scale;
+					text.InsertionPoint.Y -= pluginData.TextLineSpacing / 2 * view.Attributes.Scale;
 					text.Insert();
 				}
 			}
@@ -377,7 +375,7 @@ namespace SelreVio
 					var attributeValue = string.Empty;
 					// Content types outside 1 to 6 leave the value empty and add no content
 					// element, so the mark is inserted blank and the underline has zero length.
-					switch (ap.ContentType)
+					switch (pluginData.ContentType)
 					{
 						case 1:
 							attributeValue = assemblyObj.AssemblyNumber.Prefix;
@@ -386,7 +384,7 @@ namespace SelreVio
 							attributeValue = assemblyObj.Name;
 							break;
 						case 3:
-							assemblyObj.GetUserProperty(PluginStrings.UserPropertyPrefixed + ap.AttributeName, ref attributeValue);
+							assemblyObj.GetUserProperty(PluginStrings.UserPropertyPrefixed + pluginData.AttributeName, ref attributeValue);
 							break;
 						case 4:
 							// Cases 4 to 6 read from the assembly main part cast to a model Part;
@@ -398,7 +396,7 @@ namespace SelreVio
 							attributeValue = (assemblyObj.GetMainPart() as Tekla.Structures.Model.Part).Name;
 							break;
 						case 6:
-							(assemblyObj.GetMainPart() as Tekla.Structures.Model.Part).GetUserProperty(PluginStrings.UserPropertyPrefixed + ap.AttributeName, ref attributeValue);
+							(assemblyObj.GetMainPart() as Tekla.Structures.Model.Part).GetUserProperty(PluginStrings.UserPropertyPrefixed + pluginData.AttributeName, ref attributeValue);
 							break;
 					}
 					GetTextAttributes(out FontAttributes fontAttributes, out System.Drawing.Font font);
@@ -411,7 +409,7 @@ namespace SelreVio
 						Attributes = { Frame = { Type = FrameTypes.None }, TransparentBackground = false }
 					};
 					mark.Attributes.Content.Clear();
-					switch (ap.ContentType)
+					switch (pluginData.ContentType)
 					{
 						case 1:
 							mark.Attributes.Content.Add(new UserDefinedElement(PluginStrings.AssemblyPositionPrefix) { Font = fontAttributes });
@@ -420,7 +418,7 @@ namespace SelreVio
 							mark.Attributes.Content.Add(new UserDefinedElement(PluginStrings.AssemblyName) { Font = fontAttributes });
 							break;
 						case 3:
-							mark.Attributes.Content.Add(new UserDefinedElement(PluginStrings.UserPropertyPrefixText + ap.AttributeName) { Font = fontAttributes });
+							mark.Attributes.Content.Add(new UserDefinedElement(PluginStrings.UserPropertyPrefixText + pluginData.AttributeName) { Font = fontAttributes });
 							break;
 						case 4:
 							mark.Attributes.Content.Add(new UserDefinedElement(PluginStrings.MainMarkPrefix) { Font = fontAttributes });
@@ -429,7 +427,7 @@ namespace SelreVio
 							mark.Attributes.Content.Add(new UserDefinedElement(PluginStrings.MainMarkName) { Font = fontAttributes });
 							break;
 						case 6:
-							mark.Attributes.Content.Add(new UserDefinedElement(PluginStrings.MainMarkUserPropertyPrefix + ap.AttributeName) { Font = fontAttributes });
+							mark.Attributes.Content.Add(new UserDefinedElement(PluginStrings.MainMarkUserPropertyPrefix + pluginData.AttributeName) { Font = fontAttributes });
 							break;
 					}
 					mark.Placing = new PointPlacing();
@@ -440,22 +438,21 @@ namespace SelreVio
                         mark.InsertionPoint.X -= (maxWidth * view.Attributes.Scale) / 2;
 					mark.InsertionPoint.Y -= 0.2 * view.Attributes.Scale;
 					mark.InsertionPoint.Y += maxHeight / 2 * view.Attributes.Scale;
-					mark.InsertionPoint.Y += ap.TextLineSpacing / 2 * view.Attributes.Scale;
+					mark.InsertionPoint.Y += pluginData.TextLineSpacing / 2 * view.Attributes.Scale;
 					mark.Insert();
 					var line = new Tekla.Structures.Drawing.Line(view, startPoint, endPoint);
 					line.Attributes.Line.Type = LineTypes.SolidLine;
-					line.Attributes.Line.Color = (DrawingColors)ap.LineColor;
+					line.Attributes.Line.Color = (DrawingColors)pluginData.LineColor;
 					SetLineEndStyle(line);
 					line.Insert();
-					var geometryPoint = new Tekla.Structures.Geometry3d.Vector
+					var vector = new Tekla.Structures.Geometry3d.Vector
 					{
 						X = maxWidth * view.Attributes.Scale
 					};
-					var vector = geometryPoint;
-					var line2 = new Tekla.Structures.Drawing.Line(view, endPoint, endPoint + (endPoint.X > startPoint.X ? vector : vector * -1));
-					line2.Attributes.Line.Type = LineTypes.SolidLine;
-					line2.Attributes.Line.Color = (DrawingColors)ap.LineColor;
-					line2.Insert();
+					var underline = new Tekla.Structures.Drawing.Line(view, endPoint, endPoint + (endPoint.X > startPoint.X ? vector : vector * -1));
+					underline.Attributes.Line.Type = LineTypes.SolidLine;
+					underline.Attributes.Line.Color = (DrawingColors)pluginData.LineColor;
+					underline.Insert();
 				}
 			}
 		}
@@ -487,19 +484,19 @@ namespace SelreVio
 		private void SetLineEndStyle(Tekla.Structures.Drawing.Line line)
 		{
 			line.Attributes.Arrowhead.ArrowPosition = ArrowheadPositions.Start;
-			switch (ap.MarkLineEndType)
+			switch (pluginData.MarkLineEndType)
 			{
 				case 1:
 					line.Attributes.Arrowhead.Head = ArrowheadTypes.ClosedDot;
-					line.Attributes.Arrowhead.Width = ap.MarkLineDotSize;
+					line.Attributes.Arrowhead.Width = pluginData.MarkLineDotSize;
 					// The dot height is the dot size divided by 2.5, so the default size 3 gives a
 					// height of 1.2.
-					line.Attributes.Arrowhead.Height = ap.MarkLineDotSize / 2.5;
+					line.Attributes.Arrowhead.Height = pluginData.MarkLineDotSize / 2.5;
 					break;
 				case 2:
 					line.Attributes.Arrowhead.Head = ArrowheadTypes.THorizontalArrow;
-					line.Attributes.Arrowhead.Width = ap.ArrowLengthSize;
-					line.Attributes.Arrowhead.Height = ap.ArrowWidthSize;
+					line.Attributes.Arrowhead.Width = pluginData.ArrowLengthSize;
+					line.Attributes.Arrowhead.Height = pluginData.ArrowWidthSize;
 					break;
 				default:
 					line.Attributes.Arrowhead.Head = ArrowheadTypes.NoHead;
@@ -513,20 +510,20 @@ namespace SelreVio
 		/// </summary>
 		private void GetTextAttributes(out FontAttributes fontAttributes, out System.Drawing.Font font)
 		{
-			var fontName = ap.FontName;
-			if (ap.FontBold == 1)
+			var fontName = pluginData.FontName;
+			if (pluginData.FontBold == 1)
 				fontName += PluginStrings.FontStyleBold;
-			if (ap.FontItalic == 1)
+			if (pluginData.FontItalic == 1)
 				fontName += PluginStrings.FontStyleItalic;
-			fontAttributes = new FontAttributes((DrawingColors)ap.TextColor, ap.FontSize, fontName, ap.FontItalic == 1, ap.FontBold == 1);
+			fontAttributes = new FontAttributes((DrawingColors)pluginData.TextColor, pluginData.FontSize, fontName, pluginData.FontItalic == 1, pluginData.FontBold == 1);
 			var fontStyle = System.Drawing.FontStyle.Regular;
-			if (ap.FontItalic == 1 && ap.FontBold == 1)
+			if (pluginData.FontItalic == 1 && pluginData.FontBold == 1)
 				fontStyle = System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic;
-			else if (ap.FontItalic == 1)
+			else if (pluginData.FontItalic == 1)
 				fontStyle = System.Drawing.FontStyle.Italic;
-			else if (ap.FontBold == 1)
+			else if (pluginData.FontBold == 1)
 				fontStyle |= System.Drawing.FontStyle.Bold;
-			font = new System.Drawing.Font(ap.FontName, (float)ap.FontSize, fontStyle);
+			font = new System.Drawing.Font(pluginData.FontName, (float)pluginData.FontSize, fontStyle);
 		}
 
 		/// <summary>
@@ -589,12 +586,11 @@ namespace SelreVio
 		private bool GetMarkModelObject(View view, Tekla.Structures.Model.ModelObject modelObject, out Tekla.Structures.Drawing.ModelObject matchObject)
 		{
 			matchObject = null;
-			var DrawingObjEnumerator1 = view.GetModelObjects(modelObject.Identifier);
-			while (DrawingObjEnumerator1.MoveNext())
+			var drawingObjectEnumerator = view.GetModelObjects(modelObject.Identifier);
+			while (drawingObjectEnumerator.MoveNext())
 			{
-				var mObject = DrawingObjEnumerator1.Current as Tekla.Structures.Drawing.ModelObject;
-				if (mObject is Tekla.Structures.Drawing.ModelObject mdlObject && mdlObject.ModelIdentifier.ID == modelObject.Identifier.ID)
-					matchObject = mdlObject;
+				if (drawingObjectEnumerator.Current is Tekla.Structures.Drawing.ModelObject drawingObject && drawingObject.ModelIdentifier.ID == modelObject.Identifier.ID)
+					matchObject = drawingObject;
 			}
 			return matchObject != null;
 		}
@@ -606,30 +602,30 @@ namespace SelreVio
 		/// </summary>
 		private void PreProcessProperties()
 		{
-			if (IsDefaultValue(ap.MarkType))
-                ap.MarkType = 0;
-			if (IsDefaultValue(ap.FontName))
-                ap.FontName = PluginStrings.DefaultFontName;
-			if (IsDefaultValue(ap.FontBold))
-                ap.FontBold = 0;
-			if (IsDefaultValue(ap.FontItalic))
-                ap.FontItalic = 0;
-			if (IsDefaultValue(ap.FontSize))
-                ap.FontSize = 3.5;
-			if (IsDefaultValue(ap.TextColor))
-                ap.TextColor = 0;
-			if (IsDefaultValue(ap.TextLineSpacing))
-                ap.TextLineSpacing = 0;
-			if (IsDefaultValue(ap.LineColor))
-                ap.LineColor = 0;
-            if (IsDefaultValue(ap.MarkLineEndType))
-                ap.MarkLineEndType = 0;
-            if (IsDefaultValue(ap.MarkLineDotSize))
-                ap.MarkLineDotSize = 3;
-            if (IsDefaultValue(ap.ArrowLengthSize))
-                ap.ArrowLengthSize = 3;
-            if (IsDefaultValue(ap.ArrowWidthSize))
-                ap.ArrowWidthSize = 1;
+			if (IsDefaultValue(pluginData.MarkType))
+                pluginData.MarkType = 0;
+			if (IsDefaultValue(pluginData.FontName))
+                pluginData.FontName = PluginStrings.DefaultFontName;
+			if (IsDefaultValue(pluginData.FontBold))
+                pluginData.FontBold = 0;
+			if (IsDefaultValue(pluginData.FontItalic))
+                pluginData.FontItalic = 0;
+			if (IsDefaultValue(pluginData.FontSize))
+                pluginData.FontSize = 3.5;
+			if (IsDefaultValue(pluginData.TextColor))
+                pluginData.TextColor = 0;
+			if (IsDefaultValue(pluginData.TextLineSpacing))
+                pluginData.TextLineSpacing = 0;
+			if (IsDefaultValue(pluginData.LineColor))
+                pluginData.LineColor = 0;
+            if (IsDefaultValue(pluginData.MarkLineEndType))
+                pluginData.MarkLineEndType = 0;
+            if (IsDefaultValue(pluginData.MarkLineDotSize))
+                pluginData.MarkLineDotSize = 3;
+            if (IsDefaultValue(pluginData.ArrowLengthSize))
+                pluginData.ArrowLengthSize = 3;
+            if (IsDefaultValue(pluginData.ArrowWidthSize))
+                pluginData.ArrowWidthSize = 1;
         }
 		#endregion
 	}
