@@ -25,9 +25,9 @@ namespace SelreVio
         private protected readonly Model model = new Model();
 
         #region HelperMethod
-        private const string MININT_uri = "TeklaStructures";
+        private const string HostFolderName = "TeklaStructures";
         private static string[] basic_uris;
-        private static string[] _skipDlls;
+        private static string[] _hostDlls;
 
         /// <summary>
         /// The resolve handler is hooked once per process in the static constructor, so every
@@ -35,7 +35,7 @@ namespace SelreVio
         /// </summary>
         static SelreVioBase()
         {
-            _skipDlls = new string[]
+            _hostDlls = new string[]
             {
                 PluginStrings.System,
                 PluginStrings.Newtonsoft,
@@ -58,7 +58,7 @@ namespace SelreVio
             if (args.Name.Contains(PluginStrings.Version))
                 return null;
 
-            if (_skipDlls.Any(x => args.Name.StartsWith(x)))
+            if (_hostDlls.Any(x => args.Name.StartsWith(x)))
             {
                 var t = args.Name.Split(',');
 
@@ -97,11 +97,11 @@ namespace SelreVio
             var module = process.MainModule;
             // The module file name is swapped for the fixed folder name, turning the executable
             // path into a folder path under the install.
-            var init_uri = module.FileName.Replace(module.ModuleName, MININT_uri);
+            var init_uri = module.FileName.Replace(module.ModuleName, HostFolderName);
 
             basic_uris = new[]
             {
-                init_uri ?? MININT_uri,
+                init_uri ?? HostFolderName,
                 init_uri + PluginStrings.X64,
                 init_uri + PluginStrings.X64_OLD,
                 init_uri + PluginStrings.X32
