@@ -60,10 +60,10 @@ namespace SelreVio
                     inputList.Add(input);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             { }
 
-            return inputList; ;
+            return inputList;
         }
         public override bool Run(List<InputDefinition> input)
         {
@@ -107,7 +107,7 @@ namespace SelreVio
 
                     return true;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return false;
                 }

@@ -13,7 +13,7 @@ namespace Support
     internal class FileLogger
     {
         private static FileLogger _appLogger;
-        private static readonly object _Lock = new object();
+        private static readonly object _lock = new object();
 
         private NLog.Logger _logger;
 
@@ -23,7 +23,7 @@ namespace Support
             // arriving together may each create an instance.
             if (_appLogger == null)
             {
-                lock (_Lock)
+                lock (_lock)
                 {
                     _appLogger = new FileLogger();
                 }

@@ -18,11 +18,11 @@ namespace Support
         /// Reads the whole buffer, clears it, and returns the text with the NUL bytes removed; it
         /// returns false when nothing remains.
         /// </summary>
-        internal static bool TryReadBuffer(this MemoryMappedViewAccessor obj, out string output)
+        internal static bool TryReadBuffer(this MemoryMappedViewAccessor accessor, out string output)
         {
             byte[] buffer = new byte[_size];
-            obj.ReadArray(0, buffer, 0, buffer.Length);
-            obj.ClearBuffer();
+            accessor.ReadArray(0, buffer, 0, buffer.Length);
+            accessor.ClearBuffer();
             // Encoding.Default is the system ANSI code page, so the writing side has to use the
             // same encoding.
             output = Encoding.Default.GetString(buffer).Replace("\0", string.Empty);
@@ -33,30 +33,30 @@ namespace Support
         /// Appends a fixed marker line after the existing text, rewriting it from offset 0; older
         /// bytes beyond the new text are not cleared.
         /// </summary>
-        internal static void AppendLine(this MemoryMappedViewAccessor obj)
+        internal static void AppendLine(this MemoryMappedViewAccessor accessor)
         {
-            string data = obj.GetData();
+            string data = accessor.GetData();
             if (!String.IsNullOrEmpty(data))
                 data += Environment.NewLine;
             data += "Run UI stop SelreVio";
 
             byte[] writeData = Encoding.Default.GetBytes(data);
-            obj.WriteArray(0, writeData, 0, writeData.Length);
+            accessor.WriteArray(0, writeData, 0, writeData.Length);
         }
 
-        internal static void ResetBuffer(this MemoryMappedViewAccessor obj, int n)
+        internal static void ResetBuffer(this MemoryMappedViewAccessor accessor, int n)
         {
         }
 
-        internal static void AppendFormattedLine(this MemoryMappedViewAccessor obj, int n, string captionName, bool teklaSelected)
+        internal static void AppendFormattedLine(this MemoryMappedViewAccessor accessor, int n, string captionName, bool teklaSelected)
         {
-            string data = obj.GetData();
+            string data = accessor.GetData();
             if (!String.IsNullOrEmpty(data))
                 data += Environment.NewLine;
             data += teklaSelected ? $"Object {n} |{captionName}| selected as first (edge : second (edge" : $"Object {n} |{captionName}| saved as first (edge : second (edge";
 
             byte[] writeData = Encoding.Default.GetBytes(data);
-            obj.WriteArray(0, writeData, 0, writeData.Length);
+            accessor.WriteArray(0, writeData, 0, writeData.Length);
         }
 
         private static string GetData(this MemoryMappedViewAccessor accessor)
@@ -77,8 +77,8 @@ namespace Support
 
             var data = Encoding.Default.GetString(bufferData).Replace("\0", string.Empty);
 
-            var m = Regex.Split(data, "\r\n|\r|\n");
-            data = String.Join(Environment.NewLine, m.Where(i => !i.EndsWith(match)));
+            var lines = Regex.Split(data, "\r\n|\r|\n");
+            data = String.Join(Environment.NewLine, lines.Where(i => !i.EndsWith(match)));
 
             // When no lines remain, the buffer is zeroed instead of written.
             if (String.IsNullOrEmpty(data))
